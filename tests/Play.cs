@@ -1,0 +1,42 @@
+using System.Collections;
+using UnityEngine;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the GameObjects that a test made, or example's scene, through the player on input lines.
+static class Play
+{
+    public static string Run(params string[] input)
+    {
+        StringWriter output = new StringWriter();
+        Player.Run(new StringReader(string.Join("\n", input)), output);
+        return output.ToString();
+    }
+
+    public static string Scene(params string[] input)
+    {
+        global::Scene.Build();
+        return Run(input);
+    }
+
+    public static string LastFrame(string output)
+    {
+        return output.Substring(output.LastIndexOf("frame "));
+    }
+
+    // Starts the job as a coroutine once the behaviours made before it have started.
+    public static void Job(Func<IEnumerator> job)
+    {
+        new GameObject("Job").AddComponent<Driver>().job = job;
+    }
+
+    class Driver : MonoBehaviour
+    {
+        public Func<IEnumerator> job;
+
+        void Start()
+        {
+            StartCoroutine(job());
+        }
+    }
+}
