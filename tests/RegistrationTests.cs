@@ -1,0 +1,90 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+using UnityEngine;
+
+public class RegistrationTests
+{
+    static readonly string[] Fill = { "click 600 94", "type Mario", "click 600 154", "type Rossi", "click 600 214", "type mario.rossi@example.com" };
+    const string Esegui = "click 850 334";
+
+    // The registration service stand-in at the url that Main.xml names.
+    static RegistrationService Service(TextWriter log)
+    {
+        XElement main = XElement.Load(Path.Combine(AppContext.BaseDirectory, "Resources/XML/Main.xml"));
+        return new RegistrationService(main.Element("JalverelSoap").Attribute("url").Value, log);
+    }
+
+    [Fact]
+    public void EseguiRegistersTheDeviceOnceThenShowsTheRefusal()
+    {
+        StringWriter log = new StringWriter();
+        using (Service(log))
+        {
+            string[] input = Fill.Concat(new[] { "click 700 274", "click 700 358", Esegui }).ToArray();
+            string done = Play.LastFrame(Play.Scene(input));
+            Assert.Contains("window 362 284 300 200 Esito Operazione:\nlabel 368 344 288 25 Registrazione avvenuto con successo!", done);
+            Assert.Contains("Nome=Mario, Cognome=Rossi, Email=mario.rossi@example.com, Dispositivo=NeuroRiab, Identifier="
+                + SystemInfo.deviceUniqueIdentifier + ", deviceModel=" + SystemInfo.deviceModel, log.ToString());
+
+            string refused = Play.LastFrame(Play.Scene(input));
+            Assert.Matches("window \\d+ \\d+ \\d+ \\d+ Attenzione!\nlabel \\d+ \\d+ \\d+ \\d+ Errore:1002\\\\nIl device \\w+ è già registrato per NeuroRiab", refused);
+        }
+    }
+
+    [Fact]
+    public void EmptyNomeOrBadEmailSendsNothing()
+    {
+        StringWriter log = new StringWriter();
+        using (Service(log))
+        {
+            Assert.Contains("label 368 344 288 25 Inserire il Nome", Play.LastFrame(Play.Scene(Fill.Skip(2).Append(Esegui).ToArray())));
+
+            string badEmail = Play.Scene(Fill.Take(5).Concat(new[] { "type mario.rossi@example", Esegui, "click 500 400" }).ToArray());
+            Assert.Contains("label 368 344 288 25 Inserire un indirizzo Email valido", badEmail);
+            Assert.DoesNotContain("Attenzione!", Play.LastFrame(badEmail));
+            Assert.Empty(log.ToString());
+        }
+    }
+
+    [Fact]
+    public void NoServiceShowsTheTransportError()
+    {
+        Assert.Matches("Attenzione!\nlabel \\d+ \\d+ \\d+ \\d+ Connection refused", Play.LastFrame(Play.Scene(Fill.Append(Esegui).ToArray())));
+    }
+
+    [Fact]
+    public void MissingXmlManagerShowsItsMessageAndNoForm()
+    {
+        new GameObject("GuiManager").AddComponent<GuiManager>();
+        new GameObject("SoapManager").AddComponent<SoapManager>();
+        new GameObject("Main").AddComponent<Main>();
+        string frame = Play.LastFrame(Play.Run());
+        Assert.Contains("Could not find XmlManager", frame);
+        Assert.DoesNotContain("textfield", frame);
+    }
+
+    [Fact]
+    public void AnErrorPageIsReturnedAsItStands()
+    {
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+        free.Stop();
+        using HttpListener server = new HttpListener();
+        server.Prefixes.Add(url);
+        server.Start();
+        Task.Run(async () =>
+        {
+            HttpListenerContext context = await server.GetContextAsync();
+            await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("<br />\n<b>Fatal error</b>: servizio non disponibile"));
+            context.Response.Close();
+        });
+
+        SoapManager soap = new GameObject("SoapManager").AddComponent<SoapManager>();
+        Play.Job(() => soap.ExecSoapRequest(new SoapRequest(url, "RegistraDispositivo")));
+        Play.Run();
+        Assert.Equal("<br />\n<b>Fatal error</b>: servizio non disponibile", soap.ReturnMessage);
+    }
+}
