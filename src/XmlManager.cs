@@ -42,6 +42,10 @@ public class XmlManager : MonoBehaviour {
 			yield break;
 		}
 
+		if(!file.StartsWith(ResourcePath)) {
+			file = ResourcePath + file;
+		}
+		
 		// The cache is a pair of parallel lists: index i in requestedFiles matches index i in
 		// requestedXElements. A hit returns the same XElement instance without copying it.
 		int index = requestedFiles.IndexOf(file);
@@ -50,10 +54,6 @@ public class XmlManager : MonoBehaviour {
 		if (index >= 0) {
 			result(requestedXElements[index]);
 			yield break;
-		}
-		
-		if(!file.StartsWith(ResourcePath)) {
-			file = ResourcePath + file;
 		}
 		
 		XElement rootElement = null;
@@ -91,7 +91,7 @@ public class XmlManager : MonoBehaviour {
 		// Per ogni include nel file xml
 		while (includeList.Count() > 0) {
 			
-			foreach (XElement include in includeList) {
+			foreach (XElement include in includeList.ToList()) {
 				// Ottenengo il nome del file da includere
 				string includeFile = xmlDirectory + "/" + include.Attribute("href").Value;
 				
@@ -233,7 +233,7 @@ public class XmlManager : MonoBehaviour {
 		
 		XElement external = null;
 		while (includeList.Count() > 0) {
-			foreach (XElement include in includeList) {
+			foreach (XElement include in includeList.ToList()) {
 				// Ottenengo il nome del file da includere
                 string includePath;
 				if (fromResouces) {
@@ -353,7 +353,7 @@ public class XmlManager : MonoBehaviour {
 		// with mode=append. Each line is URL-escaped and followed by an escaped CRLF.
 		line = WWW.EscapeURL(content[index]) + "%0D%0A";
 		string url = Application.dataPath + "/Script/WriteFile.php?file=" + file + "&mode=write&line=" + line;
-		WWW writeUrl = new WWW("file://" + url);
+		WWW writeUrl = new WWW(url);
 		yield return writeUrl;	
 		#endregion
 		#region 'append' content
@@ -367,7 +367,7 @@ public class XmlManager : MonoBehaviour {
 			line += WWW.EscapeURL(content[index]) + "%0D%0A";
 			// se ho raggiunto i 512 caratteri scrivi prima di continuare
 			if (line.Length >= buffer) {
-				writeUrl = new WWW("file://" + url + line);
+				writeUrl = new WWW(url + line);
 				yield return writeUrl;
 				line = string.Empty;
 			}
@@ -376,7 +376,7 @@ public class XmlManager : MonoBehaviour {
 		// Any remainder below 512 characters is sent in one last request.
 		if (line.Length > 0) {
 			line = line.Replace("\\\"", "\"");
-			writeUrl = new WWW("file://" + url + line);
+			writeUrl = new WWW(url + line);
 			yield return writeUrl;
 		}
 		#endregion
