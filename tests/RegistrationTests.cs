@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using UnityEngine;
@@ -68,10 +67,7 @@ public class RegistrationTests
     [Fact]
     public void AnErrorPageIsReturnedAsItStands()
     {
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        string url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-        free.Stop();
+        string url = "http://localhost:" + Play.FreePort() + "/";
         using HttpListener server = new HttpListener();
         server.Prefixes.Add(url);
         server.Start();

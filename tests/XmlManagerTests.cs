@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using UnityEngine;
 
@@ -64,10 +62,7 @@ public class XmlManagerTests
         string folder = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(Path.Combine(folder, "Script"));
         File.Copy(Path.Combine(AppContext.BaseDirectory, "Script/WriteFile.php"), Path.Combine(folder, "Script/WriteFile.php"));
-        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = Play.FreePort();
         Process php = Process.Start(new ProcessStartInfo("php", "-S 127.0.0.1:" + port + " -t " + folder) { RedirectStandardError = true, RedirectStandardOutput = true });
         try
         {
