@@ -97,7 +97,7 @@ public class GuiManager : MonoBehaviour {
 		private guiType type;	
 		private string defaultValue;
 		private string currentValue;
-		private string label;
+		private string label = string.Empty;
 		private float width;
 
 		public GuiCombo guiCombo = new GuiCombo();
@@ -390,7 +390,7 @@ public class GuiManager : MonoBehaviour {
 	public static int GetWindowID() {
 		return m_NextWindowID++;
 		} // end of getwindowid
-	private static int GUIWindowID;
+	private int GUIWindowID;
 
 	public bool enabled = false;
 
@@ -583,8 +583,11 @@ public class GuiManager : MonoBehaviour {
 						break;
 
 					case guiType.Slider:
+						rowRect.y += item.Height;
 						break;
 					case guiType.Toggle:
+					default:
+						rowRect.y += item.Height;
 						break;
 					case guiType.Label:
 						createLabel(item);

@@ -336,7 +336,7 @@ public class Main : MonoBehaviour{
         Color oldCol = GUI.color;
         // Forces full opacity for the logo. The old color is restored afterwards so later GUI
         // drawing is not affected.
-        GUI.color = new Color(oldCol.r, oldCol.b, oldCol.b, 1f);
+        GUI.color = new Color(oldCol.r, oldCol.g, oldCol.b, 1f);
 
         // Anchored to the bottom-right corner at the texture's native pixel size.
         GUI.DrawTexture(new Rect(Screen.width - width, Screen.height - height, width, height), logoJalverel, ScaleMode.ScaleToFit);

@@ -305,12 +305,12 @@ public class SoapManager : MonoBehaviour
             
             XElement resultCode = sose.result.getResultOf("resultCode");
 
-            if ( resultCode.Value != r.expectedReturnValue)
+            if ( (string)resultCode != r.expectedReturnValue)
             {
                 XElement resultDescription = sose.result.getResultOf("resultDescription");
                 // The message is built as "Errore:" followed by the code, a line break, and the
                 // description text.
-                returnMessage = "Errore:" + resultCode.Value + "\n" + resultDescription.Value;
+                returnMessage = "Errore:" + (string)resultCode + "\n" + (string)resultDescription;
                 yield break;
             }
         }

@@ -59,7 +59,7 @@ public class XmlManager : MonoBehaviour {
 		XElement rootElement = null;
 		
 		#region Parsing del file xml
-		WWW webReq = new WWW("file://" + file);
+		WWW webReq = new WWW((ResourcePath.Contains("://") ? "" : "file://") + file);
 		yield return webReq;
 		try {
 			rootElement = XElement.Parse(webReq.text.Trim());
@@ -96,7 +96,7 @@ public class XmlManager : MonoBehaviour {
 				string includeFile = xmlDirectory + "/" + include.Attribute("href").Value;
 				
 				#region Parsing del file xml incluso
-				webReq = new WWW("file://" + includeFile);
+				webReq = new WWW((ResourcePath.Contains("://") ? "" : "file://") + includeFile);
 				yield return webReq;
 				try {
 					external = XElement.Parse(webReq.text.Trim());
@@ -117,10 +117,11 @@ public class XmlManager : MonoBehaviour {
 					if (xmlns != null)
 						xmlns.SetValue(ns.NamespaceName);
 					
-					// Every included descendant is moved into the root's namespace, keeping its
-					// local name. Without this, lookups in the merged tree that use the root
-					// namespace would miss the included elements.
-					xElement.Name = ns + xElement.Name.LocalName;
+					// Every included descendant but an XInclude one is moved into the root's
+					// namespace, keeping its local name. Without this, lookups in the merged tree
+					// that use the root namespace would miss the included elements.
+					if (xElement.Name.Namespace != (XNamespace)"http://www.w3.org/2001/XInclude")
+						xElement.Name = ns + xElement.Name.LocalName;
 				}
 				
 				// Elemento puntato da xpointer
@@ -156,7 +157,7 @@ public class XmlManager : MonoBehaviour {
 			// Riaggiorno gli include nell'XML
 			includeList = 
 				from el in rootElement.Descendants()
-					where el.Name.LocalName == "include"
+					where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude"
 					select el;
 		}
 		
@@ -259,7 +260,7 @@ public class XmlManager : MonoBehaviour {
 				
 				} else {
 					
-					includePath = xmlDirectory + "/" + include.Attribute("href").Value;
+					includePath = System.IO.Path.Combine(xmlDirectory, include.Attribute("href").Value);
 					try {
 						external = XElement.Load(includePath, LoadOptions.SetBaseUri | LoadOptions.SetLineInfo);
 					} catch (Exception ex) {
@@ -276,7 +277,8 @@ public class XmlManager : MonoBehaviour {
 					if (xmlns != null)
 						xmlns.SetValue(ns.NamespaceName);
 					
-					xElement.Name = ns + xElement.Name.LocalName;
+					if (xElement.Name.Namespace != (XNamespace)"http://www.w3.org/2001/XInclude")
+						xElement.Name = ns + xElement.Name.LocalName;
 				}
 				
 				// Elemento puntato da xpointer
@@ -305,7 +307,7 @@ public class XmlManager : MonoBehaviour {
 			}
 			
 			// Riaggiorno gli include nell'XML
-			includeList = from el in rootElement.Descendants() where el.Name.LocalName == "include" select el;
+			includeList = from el in rootElement.Descendants() where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude" select el;
 		}
 		return rootElement;
 	}

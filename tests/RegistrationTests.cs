@@ -64,8 +64,11 @@ public class RegistrationTests
         Assert.DoesNotContain("textfield", frame);
     }
 
-    [Fact]
-    public void AnErrorPageIsReturnedAsItStands()
+    [Theory]
+    [InlineData("<br />\n<b>Fatal error</b>: servizio non disponibile", "<br />\n<b>Fatal error</b>: servizio non disponibile")]
+    [InlineData("<RegistraDispositivoResponse><resultCode>1001</resultCode></RegistraDispositivoResponse>", "Errore:1001\n")]
+    [InlineData("<RegistraDispositivoResponse><esito>1000</esito></RegistraDispositivoResponse>", "Errore:\n")]
+    public void AReplyThatIsNoSuccessIsReported(string reply, string message)
     {
         string url = "http://localhost:" + Play.FreePort() + "/";
         using HttpListener server = new HttpListener();
@@ -74,13 +77,15 @@ public class RegistrationTests
         Task.Run(async () =>
         {
             HttpListenerContext context = await server.GetContextAsync();
-            await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("<br />\n<b>Fatal error</b>: servizio non disponibile"));
+            await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(reply));
             context.Response.Close();
         });
 
         SoapManager soap = new GameObject("SoapManager").AddComponent<SoapManager>();
-        Play.Job(() => soap.ExecSoapRequest(new SoapRequest(url, "RegistraDispositivo")));
+        SoapRequest request = new SoapRequest(url, "RegistraDispositivo");
+        request.expectedReturnValue = "1000";
+        Play.Job(() => soap.ExecSoapRequest(request));
         Play.Run();
-        Assert.Equal("<br />\n<b>Fatal error</b>: servizio non disponibile", soap.ReturnMessage);
+        Assert.Equal(message, soap.ReturnMessage);
     }
 }

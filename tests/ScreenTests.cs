@@ -39,6 +39,17 @@ public class ScreenTests
     }
 
     [Fact]
+    public void RowsWithoutALabelOrAWidgetKeepTheirPlace()
+    {
+        GuiManager gui = new GameObject("GuiManager").AddComponent<GuiManager>();
+        gui.enabled = true;
+        gui.guiList.Add(new GuiManager.GuiType(GuiManager.guiType.Label, "Prima") { Height = 60 });
+        gui.guiList.Add(new GuiManager.GuiType(GuiManager.guiType.Toggle, "true", "Attivo", 60));
+        gui.guiList.Add(new GuiManager.GuiType(GuiManager.guiType.Label, "Dopo", "Dopo", 60));
+        Assert.Contains("label 22 44 984 60 \nlabel 22 164 984 60 Dopo", Play.LastFrame(Play.Run()));
+    }
+
+    [Fact]
     public void TouchScrollsTheFormWithInertia()
     {
         string output = Play.Scene("resize 800 500", "touch began 400 300", "touch moved 400 280", "touch moved 400 260", "touch ended 400 260", "wait 1");

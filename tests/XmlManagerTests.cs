@@ -5,23 +5,35 @@ using UnityEngine;
 
 public class XmlManagerTests
 {
-    static readonly string[] Merged = { "iPad", "Pixel" };
+    static readonly string[] Merged = { "iPad", "iPhone", "Pixel" };
 
     [Fact]
     public void LoadXmlMergesIncludesFromResourcesAndFromAPath()
     {
         XmlManager xml = new GameObject("XmlManager").AddComponent<XmlManager>();
-        XElement fromResources = null, fromPath = null;
+        XElement fromResources = null, fromPath = null, fromName = null;
+        string directory = Environment.CurrentDirectory;
         IEnumerator Load()
         {
             fromResources = xml.LoadXML("Devices.xml", true);
             fromPath = xml.LoadXML(Path.Combine(AppContext.BaseDirectory, "Resources/XML/Devices.xml"), false);
+            Environment.CurrentDirectory = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+            fromName = xml.LoadXML("Devices.xml", false);
             yield break;
         }
         Play.Job(Load);
-        Play.Run();
+        try
+        {
+            Play.Run();
+        }
+        finally
+        {
+            Environment.CurrentDirectory = directory;
+        }
         Assert.Equal(Merged, fromResources.Elements("Device").Select(e => e.Value));
+        Assert.Equal("nota", fromResources.Element("include").Value);
         Assert.True(XNode.DeepEquals(fromResources, fromPath));
+        Assert.True(XNode.DeepEquals(fromResources, fromName));
         Assert.Equal("iPad", xml.getFileFromElement(fromPath, "Device"));
     }
 
@@ -44,16 +56,21 @@ public class XmlManagerTests
     public void RequestXmlMergesIncludesAndCachesTheTree()
     {
         XmlManager xml = new GameObject("XmlManager").AddComponent<XmlManager>();
-        XElement first = null, second = null;
+        XElement first = null, second = null, fromUrl = null;
         IEnumerator Request()
         {
             yield return xml.StartCoroutine(xml.RequestXML("Devices.xml", result => first = result));
             yield return xml.StartCoroutine(xml.RequestXML("Devices.xml", result => second = result));
+            // A resource path that is already a URL, as the jar: one on Android.
+            xml.ResourcePath = "file://" + AppContext.BaseDirectory + "StreamingAssets/";
+            yield return xml.StartCoroutine(xml.RequestXML("Phones.xml", result => fromUrl = result));
         }
         Play.Job(Request);
         Play.Run();
         Assert.Equal(Merged, first.Elements("Device").Select(e => e.Value));
+        Assert.Equal("nota", first.Element("include").Value);
         Assert.Same(first, second);
+        Assert.Equal(2, fromUrl.Elements("Group").Count());
     }
 
     [Fact]
