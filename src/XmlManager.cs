@@ -13,6 +13,7 @@ public class XmlManager : MonoBehaviour {
 	private List<string> requestedFiles = new List<string>();
 	private List<XElement> requestedXElements = new List<XElement>();
 	private string errorMessage = string.Empty;
+	private static readonly XNamespace xincludeNamespace = "http://www.w3.org/2001/XInclude";
 	
 	public string ResourcePath { get { return resourcePath; } set { resourcePath = value; } }
 	
@@ -58,8 +59,11 @@ public class XmlManager : MonoBehaviour {
 		
 		XElement rootElement = null;
 		
+		// A resource path that is already a URL, as the jar: one on Android, takes no file:// prefix.
+		string scheme = ResourcePath.Contains("://") ? "" : "file://";
+		
 		#region Parsing del file xml
-		WWW webReq = new WWW((ResourcePath.Contains("://") ? "" : "file://") + file);
+		WWW webReq = new WWW(scheme + file);
 		yield return webReq;
 		try {
 			rootElement = XElement.Parse(webReq.text.Trim());
@@ -96,7 +100,7 @@ public class XmlManager : MonoBehaviour {
 				string includeFile = xmlDirectory + "/" + include.Attribute("href").Value;
 				
 				#region Parsing del file xml incluso
-				webReq = new WWW((ResourcePath.Contains("://") ? "" : "file://") + includeFile);
+				webReq = new WWW(scheme + includeFile);
 				yield return webReq;
 				try {
 					external = XElement.Parse(webReq.text.Trim());
@@ -120,7 +124,7 @@ public class XmlManager : MonoBehaviour {
 					// Every included descendant but an XInclude one is moved into the root's
 					// namespace, keeping its local name. Without this, lookups in the merged tree
 					// that use the root namespace would miss the included elements.
-					if (xElement.Name.Namespace != (XNamespace)"http://www.w3.org/2001/XInclude")
+					if (xElement.Name.Namespace != xincludeNamespace)
 						xElement.Name = ns + xElement.Name.LocalName;
 				}
 				
@@ -157,7 +161,7 @@ public class XmlManager : MonoBehaviour {
 			// Riaggiorno gli include nell'XML
 			includeList = 
 				from el in rootElement.Descendants()
-					where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude"
+					where el.Name.Namespace == xincludeNamespace
 					select el;
 		}
 		
@@ -277,7 +281,7 @@ public class XmlManager : MonoBehaviour {
 					if (xmlns != null)
 						xmlns.SetValue(ns.NamespaceName);
 					
-					if (xElement.Name.Namespace != (XNamespace)"http://www.w3.org/2001/XInclude")
+					if (xElement.Name.Namespace != xincludeNamespace)
 						xElement.Name = ns + xElement.Name.LocalName;
 				}
 				
@@ -307,7 +311,7 @@ public class XmlManager : MonoBehaviour {
 			}
 			
 			// Riaggiorno gli include nell'XML
-			includeList = from el in rootElement.Descendants() where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude" select el;
+			includeList = from el in rootElement.Descendants() where el.Name.Namespace == xincludeNamespace select el;
 		}
 		return rootElement;
 	}
