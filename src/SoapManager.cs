@@ -192,12 +192,12 @@ public class SoapManager : MonoBehaviour
 
     IEnumerator StartRequest()
     {
-        SoapService sose = new SoapService();
+        SoapService soapService = new SoapService();
 
         string xmlRequest = ToString();
 
         // method is only valid after ToString has run, because initDocument replaces it.
-        sose.call = new SoapCall(method, xmlRequest);
+        soapService.call = new SoapCall(method, xmlRequest);
 
         Hashtable headers = new Hashtable();
         headers["Content-Type"] = "text/xml;";
@@ -208,19 +208,19 @@ public class SoapManager : MonoBehaviour
         // just after it.
         yield return StartCoroutine(RequestSync(request, 10.0f));
 
-        sose.result = new SoapResult();
+        soapService.result = new SoapResult();
 
         if(request == null || requestTimedOut)
         {
-            sose.result.soapError = "TimeOut";
-            soapServices.Add(sose);
+            soapService.result.soapError = "TimeOut";
+            soapServices.Add(soapService);
             yield break;
         }
 
         if (request.error != null)
         {
-            sose.result.soapError = request.error;
-            soapServices.Add(sose);
+            soapService.result.soapError = request.error;
+            soapServices.Add(soapService);
             yield break;
         }
 
@@ -228,12 +228,12 @@ public class SoapManager : MonoBehaviour
         // stands.
         if (request.text.Length > 0 && request.text.StartsWith("<br />") )
         {
-            sose.result.soapError = request.text;
-            soapServices.Add(sose);
+            soapService.result.soapError = request.text;
+            soapServices.Add(soapService);
             yield break;
         }
 
-        sose.result.xmlResponse = request.text.Replace("><", ">\n<");
+        soapService.result.xmlResponse = request.text.Replace("><", ">\n<");
 
         string[] stringSeparators = new string[] { "[<!--]" };
         // Splits on any of the characters '[', '<', '!', '-', ']' and not on the literal string.
@@ -246,19 +246,19 @@ public class SoapManager : MonoBehaviour
         }
         catch (XmlException ex)
         {
-            sose.result.soapError = ex.ToString();
-            soapServices.Add(sose);
+            soapService.result.soapError = ex.ToString();
+            soapServices.Add(soapService);
             yield break;
         }
         
         // The query is deferred and runs when getResultOf enumerates it. It matches on local name
         // only, for example "RegisterResponse" when Service is "Register".
-        sose.result.responseElements =
+        soapService.result.responseElements =
                                         from e in doc.Descendants()
                                         where e.Name.LocalName == Service + "Response"
                                         select e;
 
-        soapServices.Add(sose);
+        soapServices.Add(soapService);
     }
 
     IEnumerator RequestSync(WWW request, float timeout)
@@ -292,22 +292,22 @@ public class SoapManager : MonoBehaviour
         
         yield return StartCoroutine(StartRequest());
 
-        SoapService sose = GetLastSoapService();
+        SoapService soapService = GetLastSoapService();
                 
         // If no service or no result was recorded, the method falls through and reports "OK".
-        if (sose != null && sose.result != null)
+        if (soapService != null && soapService.result != null)
         {
-            if (sose.result.soapError != null)
+            if (soapService.result.soapError != null)
             {
-                returnMessage = sose.result.soapError;
+                returnMessage = soapService.result.soapError;
                 yield break;
             }
             
-            XElement resultCode = sose.result.getResultOf("resultCode");
+            XElement resultCode = soapService.result.getResultOf("resultCode");
 
             if ( (string)resultCode != r.expectedReturnValue)
             {
-                XElement resultDescription = sose.result.getResultOf("resultDescription");
+                XElement resultDescription = soapService.result.getResultOf("resultDescription");
                 // The message is built as "Errore:" followed by the code, a line break, and the
                 // description text.
                 returnMessage = "Errore:" + (string)resultCode + "\n" + (string)resultDescription;
