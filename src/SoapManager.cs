@@ -33,9 +33,9 @@ public class SoapRequest
         this.service = service;
     }
 }
-#endregion Pubblic class
+#endregion Public class
 
-#region Priavte class
+#region Private class
 /// <summary>
 /// Pairs one call with its result; SoapManager keeps only the services of the current request.
 /// </summary>
@@ -236,7 +236,7 @@ public class SoapManager : MonoBehaviour
         soapService.result.xmlResponse = request.text.Replace("><", ">\n<");
 
         string[] stringSeparators = new string[] { "[<!--]" };
-        // Splits on any of the characters '[', '<', '!', '-', ']' and not on the literal string.
+        // Splits on the literal string "[<!--]" and parses the first non-empty piece.
         string[] splitted = request.text.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
 
         XDocument doc;
