@@ -90,7 +90,7 @@ public class Main : MonoBehaviour{
             "\n\tGraphicsName = " + SystemInfo.graphicsDeviceName +
             "\n\tName = " + SystemInfo.graphicsDeviceVersion;
 
-        // The 160 passed last is presumably the label height, tall enough for the eight-line
+        // The 160 passed last is the label height, tall enough for the eight-line
         // device summary.
         gui.guiList.Add(new GuiManager.GuiType(GuiManager.guiType.Label,
                                                 deviceInfo,
@@ -102,7 +102,7 @@ public class Main : MonoBehaviour{
         esci.Callback = EsciCallback;
         gui.guiList.Add(esci);
 
-        logoJalverel = (Texture2D)Resources.Load("Textures/JalverelLogo", typeof(Texture2D)) as Texture2D;
+        logoJalverel = Resources.Load("Textures/JalverelLogo", typeof(Texture2D)) as Texture2D;
 
         // A 1x1 translucent red texture; nothing shown here draws it.
         text = new Texture2D(1, 1);
