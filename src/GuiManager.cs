@@ -864,8 +864,7 @@ public class GuiManager : MonoBehaviour {
 				// wrapping left rather than from 24.
 				setFontSize(myButtonStyle, myButtonStyle.fontSize, wRect.height, label);
 
-				bool pressed = false;
-				pressed = GUI.Button(wRect, label, myButtonStyle);
+				bool pressed = GUI.Button(wRect, label, myButtonStyle);
 
 				// Presses do not call the callback on the iPhone player.
 				if (pressed && Application.platform != RuntimePlatform.IPhonePlayer)
