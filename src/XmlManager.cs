@@ -87,7 +87,7 @@ public class XmlManager : MonoBehaviour {
 		// Lista di Elementi XInclude
 		IEnumerable<XElement> includeList = 
 			from el in rootElement.Descendants()
-				where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude"
+				where el.Name.Namespace == xincludeNamespace
 				select el;
 		
 		XElement external = null;
@@ -182,7 +182,7 @@ public class XmlManager : MonoBehaviour {
 	/// This is the synchronous counterpart of RequestXML, with the same include resolution but no
 	/// cache. On any error it records the message and returns null.
 	/// </summary>
-	public XElement LoadXML(string file, bool fromResouces) {
+	public XElement LoadXML(string file, bool fromResources) {
 		
 		if (file == null) {
 			return LoadError("Non posso caricare un file nullo!");
@@ -191,7 +191,7 @@ public class XmlManager : MonoBehaviour {
 		XElement rootElement = null;
 		
 		// Caricamento del file xml
-		if (fromResouces) {
+		if (fromResources) {
 			
 			// A Resources lookup takes a name with no extension. The directory is dropped, then
 			// the name is tried at the Resources root and after that under XML/. For example,
@@ -233,7 +233,7 @@ public class XmlManager : MonoBehaviour {
 
 		IEnumerable<XElement> includeList = 
 			from el in rootElement.Descendants()
-				where el.Name.Namespace == (XNamespace)"http://www.w3.org/2001/XInclude"
+				where el.Name.Namespace == xincludeNamespace
 				select el;
 		
 		XElement external = null;
@@ -241,7 +241,7 @@ public class XmlManager : MonoBehaviour {
 			foreach (XElement include in includeList.ToList()) {
 				// Ottenengo il nome del file da includere
                 string includePath;
-				if (fromResouces) {
+				if (fromResources) {
 					// Include hrefs are resolved the same way, by bare file name, and not relative
 					// to the including file.
 					includePath = System.IO.Path.GetFileNameWithoutExtension(include.Attribute("href").Value);
