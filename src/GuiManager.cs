@@ -583,8 +583,6 @@ public class GuiManager : MonoBehaviour {
 						break;
 
 					case guiType.Slider:
-						rowRect.y += item.Height;
-						break;
 					case guiType.Toggle:
 					default:
 						rowRect.y += item.Height;
