@@ -85,6 +85,7 @@ public class XmlManager : MonoBehaviour {
         xmlDirectory = xmlDirectory.Replace("\\", "//");
 		
 		// Lista di Elementi XInclude
+		// The query is deferred, so each pass finds the includes that the last one merged in.
 		IEnumerable<XElement> includeList = 
 			from el in rootElement.Descendants()
 				where el.Name.Namespace == xincludeNamespace
@@ -157,12 +158,6 @@ public class XmlManager : MonoBehaviour {
 					include.ReplaceWith(external.Elements());					
 				}
 			}
-			
-			// Riaggiorno gli include nell'XML
-			includeList = 
-				from el in rootElement.Descendants()
-					where el.Name.Namespace == xincludeNamespace
-					select el;
 		}
 		
 		// Only fully resolved documents are cached. Any error exits before this point, so nothing
@@ -231,6 +226,7 @@ public class XmlManager : MonoBehaviour {
 		
 		XNamespace ns = rootElement.Name.Namespace;
 
+		// The query is deferred, so each pass finds the includes that the last one merged in.
 		IEnumerable<XElement> includeList = 
 			from el in rootElement.Descendants()
 				where el.Name.Namespace == xincludeNamespace
@@ -309,9 +305,6 @@ public class XmlManager : MonoBehaviour {
 				} else
 					include.ReplaceWith(external.Elements());					
 			}
-			
-			// Riaggiorno gli include nell'XML
-			includeList = from el in rootElement.Descendants() where el.Name.Namespace == xincludeNamespace select el;
 		}
 		return rootElement;
 	}
